@@ -206,11 +206,11 @@ namespace Milazo.LambdaDB.DBBackup
             // ログファイル
             myLogDirName_ = myHomeDirName_;
 
+            // Set before _Load, so that _Load's catch can log through xLogFile.
+            myIsCreated_ = true;
+
             // 設定の読み込み処理 
             _Load();
-
-
-            myIsCreated_ = true;
         }
 
         private static clsRet _Load()

@@ -176,11 +176,6 @@ namespace Milazo.LambdaDB.DBBackupService
 
                         EventLog.WriteEntry("LambdaDBBackupService", Msg, EventLogEntryType.Warning);
                     }
-                    finally
-                    {
-                        // プロセス参照を解除する
-                        myProcess_ = null;
-                    }
 
                     // 処理が完了する待機時間
                     // 起動した処理が完了するのを待つ
