@@ -97,6 +97,8 @@ namespace Milazo.LambdaDB.DBBackupClient
 		{
 			if( disposing )
 			{
+				// Mono's NotifyIcon doesn't join components: without this its finalizer fails at exit.
+				notifyIcon.Dispose();
 				if (components != null) 
 				{
 					components.Dispose();

@@ -73,7 +73,7 @@ namespace Milazo.LambdaDB.DBBackup.Tests
             Assert.Equal("04", _Find<ComboBox>(vForm, "cmb時").Text);
             Assert.Equal(vOutDir, _Find<TextBox>(vForm, "txtOutDir").Text);
             Assert.Equal("App.t2", vTables.Rows[1].Cells[0].Value);
-            _Close(vForm);
+            vForm.Dispose();
         }
 
         [Fact]
@@ -88,17 +88,7 @@ namespace Milazo.LambdaDB.DBBackup.Tests
             Assert.Equal("作業用ディレクトリに誤りがあります。", _Click(vForm, "btn反映"));
 
             Assert.Equal(vBefore, File.ReadAllBytes(myBackupSettingsFile_));
-            _Close(vForm);
-        }
-
-        /// <summary>
-        /// Mono's NotifyIcon doesn't join the form's components, so the form's Dispose leaves it to
-        /// a finalizer that can't reach this thread's windows: it is disposed here.
-        /// </summary>
-        private static void _Close(frmMain Form)
-        {
-            ((IDisposable)typeof(frmMain).GetField("notifyIcon", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(Form)).Dispose();
-            Form.Dispose();
+            vForm.Dispose();
         }
 
         private static T _Find<T>(Form Form, String Name) where T : Control
