@@ -52,7 +52,9 @@ namespace Milazo.LambdaDB.DBBackup.Tests
 
         public static String xLogSince(Int64 Offset)
         {
-            Byte[] vBytes = File.ReadAllBytes(Path.Combine(xDir, "DBBackup.log"));
+            String vLog = Path.Combine(xDir, "DBBackup.log");
+            if (File.Exists(vLog) == false) return "";
+            Byte[] vBytes = File.ReadAllBytes(vLog);
             return Encoding.UTF8.GetString(vBytes, (Int32)Offset, vBytes.Length - (Int32)Offset);
         }
 
