@@ -91,6 +91,35 @@ namespace Milazo.LambdaDB.DBBackup.Tests
             vForm.Dispose();
         }
 
+        [Fact]
+        public void xTrayKeepsTheWindowUntilItsExitMenu()
+        {
+            frmMain vForm = new frmMain();
+            vForm.xStart();
+            Version vVersion = AssemblyName.GetAssemblyName(Path.Combine(clsTestEnv.xDir, "DBBackupClient.exe")).Version;
+            Assert.True(_Field<NotifyIcon>(vForm, "notifyIcon").Visible);
+            Assert.Equal("Ver." + vVersion.ToString(), _Find<Label>(vForm, "lblVersion").Text);
+
+            vForm.Close();
+            Assert.False(vForm.IsDisposed);
+            Assert.False(vForm.Visible);
+
+            _Field<MenuItem>(vForm, "menu設定").PerformClick();
+            Assert.True(vForm.Visible);
+            Assert.Equal(FormWindowState.Normal, vForm.WindowState);
+
+            _Field<MenuItem>(vForm, "menu終了").PerformClick();
+            Assert.True(vForm.IsDisposed);
+            // In Main the click comes within DoEvents, which goes on to take the quit message that
+            // Application.Exit posts; left in the queue, it would end the next message box at once.
+            Application.DoEvents();
+        }
+
+        private static T _Field<T>(Form Form, String Name)
+        {
+            return (T)Form.GetType().GetField(Name, BindingFlags.NonPublic | BindingFlags.Instance).GetValue(Form);
+        }
+
         private static T _Find<T>(Form Form, String Name) where T : Control
         {
             return (T)Form.Controls.Find(Name, true)[0];
