@@ -68,9 +68,8 @@ namespace Milazo.LambdaDB.DBBackup
                 }
 
                 // The archive shares the same stamp as the work folder, e.g.
-                // DBBackup_yyyyMMdd_HHmmss.zip. The result of _Backup does not change the end
-                // message; only exceptions and the checks above do.
-                this._Backup(vTempDir, System.IO.Path.Combine(clsDBBackupInfo.xBackupDirName, "DBBackup_" + vStrToday + "_" + vStrNow + ".zip"));
+                // DBBackup_yyyyMMdd_HHmmss.zip. A failed compression ends the run as abnormal.
+                vRet = this._Backup(vTempDir, System.IO.Path.Combine(clsDBBackupInfo.xBackupDirName, "DBBackup_" + vStrToday + "_" + vStrNow + ".zip"));
 
             }
             catch (Exception ex)

@@ -410,6 +410,7 @@ namespace Milazo.LambdaDB.DBBackup
             vRet = vDB.xReaderOpen(vSQL);
             if (vRet.xIsError)
             {
+                vDB.xDBClose();
                 return vRet;
             }
             try
@@ -457,9 +458,10 @@ namespace Milazo.LambdaDB.DBBackup
                         // in the file.
                         String vTmpVal = vDt.Rows[0][i].ToString();
                         // Line breaks and tabs are replaced with marker text so that each row
-                        // stays one line and tabs only separate columns. Only the platform newline
-                        // is replaced; a lone "\n" or "\r" is kept as it is.
-                        vTmpVal = vTmpVal.Replace(System.Environment.NewLine, "#!開始rn終了!#");
+                        // stays one line and tabs only separate columns. "\r\n", and a lone "\n"
+                        // or "\r", each become one line-break marker.
+                        vTmpVal = vTmpVal.Replace("\r\n", "#!開始rn終了!#");
+                        vTmpVal = vTmpVal.Replace("\n", "#!開始rn終了!#").Replace("\r", "#!開始rn終了!#");
                         vTmpVal = vTmpVal.Replace("\t", "#!開始t終了!#");
                         vTxt.Append(vTmpVal);
                     }
@@ -474,6 +476,7 @@ namespace Milazo.LambdaDB.DBBackup
                 vMsg = "バックアップに失敗しました。";
                 vMsg = vMsg + "(" + DBName + "." + TableName + ")";
                 clsTextLogger.xWriteTextLog(clsDBBackupInfo.xLogFile, System.Reflection.MethodBase.GetCurrentMethod().DeclaringType.FullName + "." + System.Reflection.MethodBase.GetCurrentMethod().Name, vMsg);
+                vRet.xSetError(vMsg);
             }
             finally
             {

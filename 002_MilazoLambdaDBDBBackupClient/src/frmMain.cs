@@ -860,9 +860,9 @@ namespace Milazo.LambdaDB.DBBackupClient
 
 			this._稼働状況取得();
 			
-			// A relative name resolves against the current directory, which is then the path
-			// passed to InstallUtil. The text box is filled only when the file is actually there.
-			myServerProgramName_ = Path.GetFullPath(myServerProgramName_);
+			// A relative name resolves against the programs' folder, whatever the current
+			// directory. The text box is filled only when the file is actually there.
+			myServerProgramName_ = Path.GetFullPath(Path.Combine(clsDBBackupInfo.xHomeDirName, myServerProgramName_));
 			if (File.Exists(myServerProgramName_))
 			{
 				txtServerProgram.Text = myServerProgramName_;
@@ -992,7 +992,7 @@ namespace Milazo.LambdaDB.DBBackupClient
 			myDB設定_ = new clsSettingFileHandler();
 			// When the file cannot be loaded, a new one is created, so the grid still gets a table
 			// to fill.
-			if (myDB設定_.xLoad("./Lambda.DB.conf") == false)
+			if (myDB設定_.xLoad(Path.Combine(clsDBBackupInfo.xHomeDirName, "Lambda.DB.conf")) == false)
 			{
 				myDB設定_.xCreate();
 			}
@@ -1098,7 +1098,7 @@ namespace Milazo.LambdaDB.DBBackupClient
 			{
 				if (dgvテーブル設定.Rows[i].Cells["テーブル名"].Value != null)
 				{
-					if (i > 0)
+					if (strBackupTable != "")
 					{
 						strBackupTable += ";";
 					}
@@ -1236,6 +1236,7 @@ namespace Milazo.LambdaDB.DBBackupClient
 				strMessage += e.Message + e.StackTrace;
 				MessageBox.Show(strMessage, this.Text, MessageBoxButtons.OK, MessageBoxIcon.Warning);
 			}
+			if (objProcess != null) objProcess.Dispose();
 			// The status is re-read even after a failure, so the buttons reflect whatever state
 			// the service ended up in.
 			this._稼働状況取得();
@@ -1265,6 +1266,7 @@ namespace Milazo.LambdaDB.DBBackupClient
 				strMessage += e.Message + e.StackTrace;
 				MessageBox.Show(strMessage, this.Text, MessageBoxButtons.OK, MessageBoxIcon.Warning);
 			}
+			if (objProcess != null) objProcess.Dispose();
 			this._稼働状況取得();
 			
 			return ret;
@@ -1389,6 +1391,7 @@ namespace Milazo.LambdaDB.DBBackupClient
 		private void Button_Click(object sender, System.EventArgs e)
 		{
 			this.Cursor = Cursors.WaitCursor;
+			clsRet objRet = new clsRet();
 			Button btn = (Button)sender;
 			if ((object)btn == (object)btn再読込)
 			{
@@ -1411,15 +1414,15 @@ namespace Milazo.LambdaDB.DBBackupClient
 			}
 			else if ((object)btn == (object)btn起動)
 			{
-				this._起動();
+				objRet = this._起動();
 			}
 			else if ((object)btn == (object)btn停止)
 			{
-				this._停止();
+				objRet = this._停止();
 			}
 			else if ((object)btn == (object)btn再起動)
 			{
-				this._再起動();
+				objRet = this._再起動();
 			}
 			else if ((object)btn == (object)btnサービス登録)
 			{
@@ -1428,6 +1431,10 @@ namespace Milazo.LambdaDB.DBBackupClient
 			else if ((object)btn == (object)btnサービス削除)
 			{
 				this._サービス削除();
+			}
+			if (objRet.xIsError)
+			{
+				MessageBox.Show("サービスの操作に失敗しました。" + Environment.NewLine + objRet.xGetMessage(), this.Text, MessageBoxButtons.OK, MessageBoxIcon.Warning);
 			}
 			this.Cursor = Cursors.Default;
 		}
@@ -1448,6 +1455,8 @@ namespace Milazo.LambdaDB.DBBackupClient
 			// behaviour does not hold Windows up.
 			if (e.CloseReason == CloseReason.WindowsShutDown)
 			{
+				// frmSetting_Closing has already cancelled the close; undo that for shutdown.
+				e.Cancel = false;
 				this.Dispose(true);
 				Application.Exit();
 			}

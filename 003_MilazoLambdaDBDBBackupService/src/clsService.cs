@@ -96,6 +96,7 @@ namespace Milazo.LambdaDB.DBBackupService
                 myIsRun_ = false;
 
                 // プロセス参照を解除する
+                if (myProcess_ != null) myProcess_.Dispose();
                 myProcess_ = null;
 
                 // ＤＢバックアップＳＶＣ停止メッセージ
@@ -144,6 +145,7 @@ namespace Milazo.LambdaDB.DBBackupService
                 if (IsTime)
                 {
                     // プロセスオブジェクトを作成する
+                    if (myProcess_ != null) myProcess_.Dispose();
                     myProcess_ = new Process();
 
                     try

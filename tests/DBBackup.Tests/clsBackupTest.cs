@@ -13,7 +13,7 @@ namespace Milazo.LambdaDB.DBBackup.Tests
         public void xBackupZipsEveryTableAndDeletesTheWorkFolder()
         {
             clsTestEnv.xSql("drop table if exists t1, t2; create table t1 (id int, memo text); create table t2 (code text)");
-            clsTestEnv.xSql("insert into t1 values (1, @p0), (2, null)", "a\tb" + Environment.NewLine + "c");
+            clsTestEnv.xSql("insert into t1 values (1, @p0), (2, null)", "a\tb\nc\r\nd\re");
             clsTestEnv.xSql("insert into t2 values ('x')");
             String vBackupDir = clsTestEnv.xNewDir();
             String vTempDir = clsTestEnv.xNewDir();
@@ -30,7 +30,7 @@ namespace Milazo.LambdaDB.DBBackup.Tests
             Assert.Empty(Directory.GetFileSystemEntries(vTempDir));
             using (ZipArchive vZip = ZipFile.OpenRead(vZips[0]))
             {
-                Assert.Equal("1\ta#!開始t終了!#b#!開始rn終了!#c" + Environment.NewLine + "2\t" + Environment.NewLine, _ReadEntry(vZip, "App.t1"));
+                Assert.Equal("1\ta#!開始t終了!#b#!開始rn終了!#c#!開始rn終了!#d#!開始rn終了!#e" + Environment.NewLine + "2\t" + Environment.NewLine, _ReadEntry(vZip, "App.t1"));
                 Assert.Equal("x" + Environment.NewLine, _ReadEntry(vZip, "App.t2"));
                 Assert.Null(vZip.GetEntry("App.nosuch"));
             }
@@ -56,6 +56,22 @@ namespace Milazo.LambdaDB.DBBackup.Tests
             Assert.Contains("▲ DBBackupが異常終了しました。", vLog);
             Assert.False(Directory.Exists(vBackupDir));
             Assert.Empty(Directory.GetFileSystemEntries(vTempDir));
+        }
+
+        [Fact]
+        public void xFailedCompressionEndsTheRunAbnormally()
+        {
+            // No file can be created in /proc, so the zip can't be written there.
+            clsDBBackupInfo.xBackupDirName = "/proc";
+            clsDBBackupInfo.xTempDirName = clsTestEnv.xNewDir();
+            clsDBBackupInfo.xBackupTableName = new String[] { "App.*" };
+            Int64 vLogStart = clsTestEnv.xLogLength();
+
+            clsDBBackupStartup.Main(new String[0]);
+
+            String vLog = clsTestEnv.xLogSince(vLogStart);
+            Assert.Contains("圧縮に失敗しました。", vLog);
+            Assert.Contains("▲ DBBackupが異常終了しました。", vLog);
         }
 
         /// <summary>

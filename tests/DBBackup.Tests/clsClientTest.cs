@@ -115,6 +115,20 @@ namespace Milazo.LambdaDB.DBBackup.Tests
             Application.DoEvents();
         }
 
+        [Fact]
+        public void xAServiceStartThatFailsIsShown()
+        {
+            frmMain vForm = new frmMain();
+            vForm.xStart();
+            // The サービス link, as xStart opens the first page.
+            vForm.GetType().GetMethod("LinkLabel_LinkClicked", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(vForm, new Object[] { _Find<LinkLabel>(vForm, "llbサービス"), null });
+            // Enabled as for a stopped service; the start then fails, as no service manager answers here.
+            _Find<Button>(vForm, "btn起動").Enabled = true;
+
+            Assert.StartsWith("サービスの操作に失敗しました。", _Click(vForm, "btn起動"));
+            vForm.Dispose();
+        }
+
         private static T _Field<T>(Form Form, String Name)
         {
             return (T)Form.GetType().GetField(Name, BindingFlags.NonPublic | BindingFlags.Instance).GetValue(Form);
