@@ -1285,13 +1285,13 @@ namespace Milazo.LambdaDB.DBBackupClient
 			}
 
 			MenuItem item = (MenuItem)sender; 
-			if ((object)item == (object)this.menu設定)
+			if (item == this.menu設定)
 			{
                 this.WindowState = FormWindowState.Normal;
 				this.Show();
 				this.Activate();
 			}
-			else if ((object)item == (object)this.menu終了)
+			else if (item == this.menu終了)
 			{
 				// Close is cancelled by frmSetting_Closing, so Dispose and Application.Exit are
 				// what actually end the program.
@@ -1322,7 +1322,7 @@ namespace Milazo.LambdaDB.DBBackupClient
 			this.Cursor = Cursors.WaitCursor;
             LinkLabel lblText = (LinkLabel)sender; 
 
-            if ((object)lblText == (object)llb基本設定)
+            if (lblText == llb基本設定)
             {
 				this.pnlテーブル設定.Visible = false;
 				this.pnlDB接続設定.Visible = false;
@@ -1335,7 +1335,7 @@ namespace Milazo.LambdaDB.DBBackupClient
                 this.btn再読込.Visible = true;
                 this.btn反映.Visible = true;
             }
-            else if ((object)lblText == (object)llbテーブル設定)
+            else if (lblText == llbテーブル設定)
             {
 				this.pnl基本設定.Visible = false;
 				this.pnlDB接続設定.Visible = false;
@@ -1346,7 +1346,7 @@ namespace Milazo.LambdaDB.DBBackupClient
                 this.btn再読込.Visible = true;
                 this.btn反映.Visible = true;
             }
-            else if ((object)lblText == (object)llbDB接続設定)
+            else if (lblText == llbDB接続設定)
 			{
 				this.pnl基本設定.Visible = false;
 				this.pnlテーブル設定.Visible = false;
@@ -1357,7 +1357,7 @@ namespace Milazo.LambdaDB.DBBackupClient
 				this.btn再読込.Visible = true;
 				this.btn反映.Visible = true;
 			}
-			else if ((object)lblText == (object)llbサービス)
+			else if (lblText == llbサービス)
 			{
 				this.pnl基本設定.Visible = false;
 				this.pnlテーブル設定.Visible = false;
@@ -1370,7 +1370,7 @@ namespace Milazo.LambdaDB.DBBackupClient
 				this.btn再読込.Visible = false;
 				this.btn反映.Visible = false;
 			}
-			else if ((object)lblText == (object)llbMilazo)
+			else if (lblText == llbMilazo)
 			{
 				Process objProcess = null;
 				try
@@ -1393,42 +1393,42 @@ namespace Milazo.LambdaDB.DBBackupClient
 			this.Cursor = Cursors.WaitCursor;
 			clsRet objRet = new clsRet();
 			Button btn = (Button)sender;
-			if ((object)btn == (object)btn再読込)
+			if (btn == btn再読込)
 			{
 				// Reload re-reads both stores, so unsaved edits on every page are discarded, not
 				// just on the page being viewed.
 				this._LoadBackup設定();
 				this._LoadSettings_DB設定();
 			}
-			else if ((object)btn == (object)btn反映)
+			else if (btn == btn反映)
 			{
 				this._SaveSettings();
 			}
-			else if ((object)btn == (object)btn出力先検索)
+			else if (btn == btn出力先検索)
 			{
 				this._SearchDir(txtOutDir);
 			}
-			else if ((object)btn == (object)btn作業用検索)
+			else if (btn == btn作業用検索)
 			{
 				this._SearchDir(txtWorkDir);
 			}
-			else if ((object)btn == (object)btn起動)
+			else if (btn == btn起動)
 			{
 				objRet = this._起動();
 			}
-			else if ((object)btn == (object)btn停止)
+			else if (btn == btn停止)
 			{
 				objRet = this._停止();
 			}
-			else if ((object)btn == (object)btn再起動)
+			else if (btn == btn再起動)
 			{
 				objRet = this._再起動();
 			}
-			else if ((object)btn == (object)btnサービス登録)
+			else if (btn == btnサービス登録)
 			{
 				this._サービス登録();
 			}
-			else if ((object)btn == (object)btnサービス削除)
+			else if (btn == btnサービス削除)
 			{
 				this._サービス削除();
 			}
