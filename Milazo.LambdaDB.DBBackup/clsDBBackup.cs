@@ -156,7 +156,6 @@ namespace Milazo.LambdaDB.DBBackup
                 }
             }   // for i 
 
-            vDBUtil = new clsDBUtil();
             vDBUtil = null;
 
             // 圧縮処理			
@@ -197,7 +196,6 @@ namespace Milazo.LambdaDB.DBBackup
                 vMsg = "バックアップファイルを作成しました。";
                 vMsg = vMsg + "(" + OutFile + ")";
                 clsTextLogger.xWriteTextLog(clsDBBackupInfo.xLogFile, System.Reflection.MethodBase.GetCurrentMethod().DeclaringType.FullName + "." + System.Reflection.MethodBase.GetCurrentMethod().Name, vMsg);
-                vCmp = new Milazo.Lambda.clsCompress();
                 vCmp = null;
             }
 

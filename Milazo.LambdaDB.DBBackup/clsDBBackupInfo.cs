@@ -188,8 +188,6 @@ namespace Milazo.LambdaDB.DBBackup
 
             myHomeDirName_ = System.Reflection.Assembly.GetExecutingAssembly().CodeBase;
 
-            myHomeDirName_ = System.Reflection.Assembly.GetExecutingAssembly().CodeBase;
-
             if (Environment.OSVersion.Platform.ToString().ToLower().StartsWith("win"))
             {
                 myHomeDirName_ = myHomeDirName_.Substring(8);
@@ -384,15 +382,13 @@ namespace Milazo.LambdaDB.DBBackup
             clsRet vRet = new clsRet();
 
             String vMsg = "";
-            String vDBName = DBName;
-            String vTableName = TableName;
             String vOutFileName = "";
             String vSQL = "";
 
             System.IO.StreamWriter vSw = null;
 
 
-            clsDB vDB = new clsDB(vDBName);
+            clsDB vDB = new clsDB(DBName);
             vRet = vDB.xDBOpen();
             if (vRet.xIsError)
             {
@@ -404,7 +400,7 @@ namespace Milazo.LambdaDB.DBBackup
             vMsg = DBName + "." + TableName + "のバックアップを開始します。";
             clsTextLogger.xWriteTextLog(clsDBBackupInfo.xLogFile, System.Reflection.MethodBase.GetCurrentMethod().DeclaringType.FullName + "." + System.Reflection.MethodBase.GetCurrentMethod().Name, vMsg);
 
-            vSQL = "Select * from " + vTableName;
+            vSQL = "Select * from " + TableName;
             // Failures to open the connection or the reader return the error before any file is
             // written.
             vRet = vDB.xReaderOpen(vSQL);

@@ -111,7 +111,6 @@ namespace Milazo.LambdaDB.DBBackupService
             // 二重処理抑止フラグを立てる
             myTimer_.Enabled = false;
 
-            new clsRet();
             String Msg = "";
 
             DateTime RunTime;
