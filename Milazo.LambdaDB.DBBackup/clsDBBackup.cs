@@ -118,14 +118,14 @@ namespace Milazo.LambdaDB.DBBackup
             String vMsg = "";
 
             // バックアップ対象のテーブルの数だけループ
-            for (int i = 0; i < clsDBBackupInfo.xBackupTableName.Length; i++)
+            for (int i = 0; i < clsDBBackupInfo.xBackupTableNames.Length; i++)
             {
                 System.Threading.Thread.Sleep(1);
                 // Each entry must have the form "DB.Table". An entry with no dot throws here, and
                 // xMain's catch ends the whole run. With extra dots, only the first two parts are
                 // used.
-                String vDBName = clsDBBackupInfo.xBackupTableName[i].Split('.')[0];
-                String vTableName = clsDBBackupInfo.xBackupTableName[i].Split('.')[1];
+                String vDBName = clsDBBackupInfo.xBackupTableNames[i].Split('.')[0];
+                String vTableName = clsDBBackupInfo.xBackupTableNames[i].Split('.')[1];
                 // "*" exports every table that the database's table list returns, read from its
                 // "テーブル名" column.
                 if (vTableName == "*")

@@ -83,7 +83,7 @@ namespace Milazo.LambdaDB.DBBackup
                 myTempDirName_ = value;
             }
         }
-        public static String[] xBackupTableName
+        public static String[] xBackupTableNames
         {
             get
             {

@@ -979,9 +979,9 @@ namespace Milazo.LambdaDB.DBBackupClient
 			txtWorkDir.Text = clsDBBackupInfo.xTempDirName;
 			
 			dgvテーブル設定.Rows.Clear();
-			for (int i = 0; i < clsDBBackupInfo.xBackupTableName.Length; i++)
+			for (int i = 0; i < clsDBBackupInfo.xBackupTableNames.Length; i++)
 			{
-				dgvテーブル設定.Rows.Add(new object[] { clsDBBackupInfo.xBackupTableName[i] });
+				dgvテーブル設定.Rows.Add(new object[] { clsDBBackupInfo.xBackupTableNames[i] });
 			}
 		}
 		/// <summary>
@@ -1105,7 +1105,7 @@ namespace Milazo.LambdaDB.DBBackupClient
 					strBackupTable += dgvテーブル設定.Rows[i].Cells["テーブル名"].Value.ToString();
 				}
 			}
-			clsDBBackupInfo.xBackupTableName = strBackupTable.Split(';');
+			clsDBBackupInfo.xBackupTableNames = strBackupTable.Split(';');
 			
 			//ＤＢ設定
 			DataTable objData = myDB設定_.xGetData();

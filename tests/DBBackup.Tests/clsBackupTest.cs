@@ -20,7 +20,7 @@ namespace Milazo.LambdaDB.DBBackup.Tests
             clsDBBackupInfo.xBackupDirName = vBackupDir;
             clsDBBackupInfo.xTempDirName = vTempDir;
             // A table that doesn't exist is skipped, and the others are still backed up.
-            clsDBBackupInfo.xBackupTableName = new String[] { "App.nosuch", "App.*" };
+            clsDBBackupInfo.xBackupTableNames = new String[] { "App.nosuch", "App.*" };
             Int64 vLogStart = clsTestEnv.xLogLength();
 
             clsDBBackupStartup.Main(new String[0]);
@@ -46,7 +46,7 @@ namespace Milazo.LambdaDB.DBBackup.Tests
             String vTempDir = clsTestEnv.xNewDir();
             clsDBBackupInfo.xBackupDirName = vBackupDir;
             clsDBBackupInfo.xTempDirName = vTempDir;
-            clsDBBackupInfo.xBackupTableName = new String[] { "App.*" };
+            clsDBBackupInfo.xBackupTableNames = new String[] { "App.*" };
             Int64 vLogStart = clsTestEnv.xLogLength();
 
             clsDBBackupStartup.Main(new String[0]);
@@ -64,7 +64,7 @@ namespace Milazo.LambdaDB.DBBackup.Tests
             // No file can be created in /proc, so the zip can't be written there.
             clsDBBackupInfo.xBackupDirName = "/proc";
             clsDBBackupInfo.xTempDirName = clsTestEnv.xNewDir();
-            clsDBBackupInfo.xBackupTableName = new String[] { "App.*" };
+            clsDBBackupInfo.xBackupTableNames = new String[] { "App.*" };
             Int64 vLogStart = clsTestEnv.xLogLength();
 
             clsDBBackupStartup.Main(new String[0]);
