@@ -804,7 +804,7 @@ namespace Milazo.LambdaDB.DBBackupClient
 			this.StartPosition = System.Windows.Forms.FormStartPosition.CenterScreen;
 			this.Text = "Lambda - ＤＢバックアップ";
 			this.WindowState = System.Windows.Forms.FormWindowState.Minimized;
-			this.Closing += new System.ComponentModel.CancelEventHandler(this.frmSetting_Closing);
+			this.Closing += new System.ComponentModel.CancelEventHandler(this.frmMain_Closing);
 			this.FormClosing += new System.Windows.Forms.FormClosingEventHandler(this.frmMain_FormClosing);
 			this.pnlテーブル設定.ResumeLayout(false);
 			this.pnlテーブル設定.PerformLayout();
@@ -1293,7 +1293,7 @@ namespace Milazo.LambdaDB.DBBackupClient
 			}
 			else if (item == this.menu終了)
 			{
-				// Close is cancelled by frmSetting_Closing, so Dispose and Application.Exit are
+				// Close is cancelled by frmMain_Closing, so Dispose and Application.Exit are
 				// what actually end the program.
 				this.Close();
 				this.Dispose(true);
@@ -1308,7 +1308,7 @@ namespace Milazo.LambdaDB.DBBackupClient
 			this.Show();
 			this.Activate();
 		}
-		private void frmSetting_Closing(object sender, System.ComponentModel.CancelEventArgs e)
+		private void frmMain_Closing(object sender, System.ComponentModel.CancelEventArgs e)
 		{
 			// Closing the window only hides it, so the tray icon stays alive. A real exit has to
 			// go through the tray's exit menu or a Windows shutdown.
@@ -1455,7 +1455,7 @@ namespace Milazo.LambdaDB.DBBackupClient
 			// behaviour does not hold Windows up.
 			if (e.CloseReason == CloseReason.WindowsShutDown)
 			{
-				// frmSetting_Closing has already cancelled the close; undo that for shutdown.
+				// frmMain_Closing has already cancelled the close; undo that for shutdown.
 				e.Cancel = false;
 				this.Dispose(true);
 				Application.Exit();
